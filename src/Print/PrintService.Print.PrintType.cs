@@ -1,0 +1,22 @@
+namespace PrintService.Print
+{
+    /// <summary>
+    /// Handlers take the sender and the job change details in this order.
+    /// </summary>
+    public delegate void PrintJobStatusChanged(object Sender, PrintJobChangeEventArgs e);
+
+    /// <summary>
+    /// Print job type
+    /// </summary>
+    public enum PrintType
+    {
+        /// <summary>
+        /// Strings with optional fonts and colors. Slow compared to others.
+        /// </summary>
+        Default,
+        /// <summary>
+        /// Name,Value Pairs
+        /// </summary>
+        NameValues
+    }
+}
