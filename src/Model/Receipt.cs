@@ -49,7 +49,7 @@ namespace PrintService.Model
         public string Footer { get; set; }
         public bool IsCopy { get; set; }
         /// <summary>
-        /// Null means not a preview; any value, even false, suppresses the printed copy.
+        /// Null or false means not a preview; only true suppresses the printed copy.
         /// </summary>
         public bool? IsPreview { get; set; }
         public bool IsPayNow { get; set; }

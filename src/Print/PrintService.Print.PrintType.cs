@@ -20,3 +20,21 @@ namespace PrintService.Print
         NameValues
     }
 }
+
+namespace PrintService.Print
+{
+    /// <summary>
+    /// One change of a spooler job, as PrintQueueMonitor reports it.
+    /// </summary>
+    public class PrintJobChangeEventArgs : System.EventArgs
+    {
+        public int JobID { get; private set; }
+        public Rensavio.API.PrintSpool.JOBSTATUS JobStatus { get; private set; }
+
+        public PrintJobChangeEventArgs(int jobID, Rensavio.API.PrintSpool.JOBSTATUS jobStatus)
+        {
+            JobID = jobID;
+            JobStatus = jobStatus;
+        }
+    }
+}

@@ -50,17 +50,13 @@ namespace PrintService.Print
             FooterFont = new Font("Arial", 10f, FontStyle.Bold);
         }
 
-        /// <summary>
-        /// _data is never assigned before this point, so setting _data.Receipt relies on _data
-        /// already being set.
-        /// </summary>
         public ReceiptGraphics(Graphics g, Receipt data, int width)
             : this()
         {
             _pg = g;
             // A missing footer is replaced with the default text, so the full receipt always ends
             // with a footer line.
-            _data.Receipt = data;
+            _data = new PrintData(data);
             _width = width;
             if (string.IsNullOrEmpty(_data.Receipt.Footer))
                 _data.Receipt.Footer = "Thank you";

@@ -238,9 +238,9 @@ namespace PrintService.Print
 
                     if (!data.IsShort && data.PrintCopy && data.Receipt != null)
                     {
-                        // A copy is printed only for full receipts that are not previews and not
+                            // A copy is printed only for full receipts that are not previews and not
                         // pay-now.
-                        if (!(data.Receipt.IsPreview.HasValue) && (data.Receipt.IsPayNow==false))
+                        if (data.Receipt.IsPreview != true && (data.Receipt.IsPayNow==false))
                         {
                             Thread.Sleep((data.PrintCopyDelay + 1) * 1000);
                             pd.Print();
@@ -338,7 +338,7 @@ namespace PrintService.Print
         /// </summary>
         public static void OpenDrawer(string printerName)
         {
-            string escPosCmdDrawer = System.Text.Encoding.ASCII.GetString(new byte[] { 27, 112, 0, 25, 250 });
+            string escPosCmdDrawer = new string(new char[] { (char)27, (char)112, (char)0, (char)25, (char)250 });
             RawPrinterHelper.SendStringToPrinter(printerName, escPosCmdDrawer);
         }
 
@@ -414,10 +414,9 @@ namespace PrintService.Print
                 else
                 {
                     anyItemHasPrinters = true;
-                    // Overwritten on every item, so after the loop this holds the result for the
-                    // last item that has a printer list.
-                    currentPrinterIncluded = data.OrderItems[i].Printers.Contains(index);
-                    include = currentPrinterIncluded;
+                    // Set once any item with a printer list names this printer.
+                    include = data.OrderItems[i].Printers.Contains(index);
+                    currentPrinterIncluded |= include;
                 }
 
                 if (SkipPrintItemWithPrice0)
@@ -436,8 +435,7 @@ namespace PrintService.Print
                 }
             }
             // On the main printer, if any item is routed to stations, the receipt is cleared
-            // unless the last routed item also names printer 0, in which case it is marked as a
-            // copy.
+            // unless a routed item also names printer 0, in which case it is marked as a copy.
             if (index == 0 & anyItemHasPrinters)
             {
                 if (!currentPrinterIncluded)

@@ -73,7 +73,8 @@ namespace PrintService.Rice
 
             foreach (var row in receipt.OrderItems)
             {
-                foreach (var item in row.Printers)
+                // An item without a printer list belongs to the main receipt only.
+                foreach (var item in row.Printers ?? new List<int>())
                 {
                     var printable = new List<NameValue>();
                     if (totalLoop == totalOrder)
