@@ -30,171 +30,165 @@ namespace PrintService.JSON
         /// </summary>
         public static JObject Parse(string text)
         {
-            int pos = 0;
-            JObject value = ParseValue(text, ref pos);
-            SkipWhiteSpace(text, ref pos);
-            if (pos < text.Length)
+            var parser = new Parser { Text = text };
+            JObject value = parser.ParseValue();
+            if (parser.SkipWhiteSpace() < text.Length)
             {
-                throw new ParseError("Unexpected character after the value", pos);
+                throw new ParseError("Unexpected character after the value", parser.Pos);
             }
             return value;
         }
 
-        private static void SkipWhiteSpace(string text, ref int pos)
+        private class Parser
         {
-            while (pos < text.Length && " \t\r\n".IndexOf(text[pos]) >= 0)
-            {
-                pos++;
-            }
-        }
+            public string Text;
+            public int Pos;
 
-        private static void Expect(string text, ref int pos, char c)
-        {
-            SkipWhiteSpace(text, ref pos);
-            if (pos >= text.Length || text[pos] != c)
+            /// <summary>Moves past white space and returns the position of the next character.</summary>
+            public int SkipWhiteSpace()
             {
-                throw new ParseError("Expected '" + c + "'", pos);
-            }
-            pos++;
-        }
-
-        private static JObject ParseValue(string text, ref int pos)
-        {
-            SkipWhiteSpace(text, ref pos);
-            if (pos >= text.Length)
-            {
-                throw new ParseError("Unexpected end of text", pos);
-            }
-            char c = text[pos];
-            if (c == '{') return ParseObject(text, ref pos);
-            if (c == '[') return ParseArray(text, ref pos);
-            if (c == '"') return new JObject(JObjectKind.String) { StringValue = ParseString(text, ref pos) };
-            if (c == '-' || char.IsDigit(c)) return ParseNumber(text, ref pos);
-            if (string.CompareOrdinal(text, pos, "true", 0, 4) == 0)
-            {
-                pos += 4;
-                return new JObject(JObjectKind.Boolean) { BooleanValue = true };
-            }
-            if (string.CompareOrdinal(text, pos, "false", 0, 5) == 0)
-            {
-                pos += 5;
-                return new JObject(JObjectKind.Boolean);
-            }
-            if (string.CompareOrdinal(text, pos, "null", 0, 4) == 0)
-            {
-                pos += 4;
-                return new JObject(JObjectKind.Null);
-            }
-            throw new ParseError("Unknown word", pos);
-        }
-
-        private static JObject ParseObject(string text, ref int pos)
-        {
-            var result = new JObject(JObjectKind.Object) { ObjectValue = new Dictionary<string, JObject>() };
-            pos++;
-            SkipWhiteSpace(text, ref pos);
-            if (pos < text.Length && text[pos] == '}')
-            {
-                pos++;
-                return result;
-            }
-            while (true)
-            {
-                SkipWhiteSpace(text, ref pos);
-                if (pos >= text.Length || text[pos] != '"')
+                while (Pos < Text.Length && " \t\r\n".IndexOf(Text[Pos]) >= 0)
                 {
-                    throw new ParseError("Expected a name in quotes", pos);
+                    Pos++;
                 }
-                string name = ParseString(text, ref pos);
-                Expect(text, ref pos, ':');
-                result.ObjectValue[name] = ParseValue(text, ref pos);
-                SkipWhiteSpace(text, ref pos);
-                if (pos < text.Length && text[pos] == '}')
+                return Pos;
+            }
+
+            private bool Next(char c)
+            {
+                return SkipWhiteSpace() < Text.Length && Text[Pos] == c;
+            }
+
+            private void Expect(char c)
+            {
+                if (!Next(c))
                 {
-                    pos++;
+                    throw new ParseError("Expected '" + c + "'", Pos);
+                }
+                Pos++;
+            }
+
+            private bool Word(string word)
+            {
+                if (string.CompareOrdinal(Text, Pos, word, 0, word.Length) != 0)
+                {
+                    return false;
+                }
+                Pos += word.Length;
+                return true;
+            }
+
+            public JObject ParseValue()
+            {
+                if (SkipWhiteSpace() >= Text.Length)
+                {
+                    throw new ParseError("Unexpected end of text", Pos);
+                }
+                char c = Text[Pos];
+                if (c == '{')
+                {
+                    var result = new JObject(JObjectKind.Object) { ObjectValue = new Dictionary<string, JObject>() };
+                    ParseList('}', () =>
+                    {
+                        if (!Next('"'))
+                        {
+                            throw new ParseError("Expected a name in quotes", Pos);
+                        }
+                        string name = ParseString();
+                        Expect(':');
+                        result.ObjectValue[name] = ParseValue();
+                    });
                     return result;
                 }
-                Expect(text, ref pos, ',');
-            }
-        }
-
-        private static JObject ParseArray(string text, ref int pos)
-        {
-            var result = new JObject(JObjectKind.Array) { ArrayValue = new List<JObject>() };
-            pos++;
-            SkipWhiteSpace(text, ref pos);
-            if (pos < text.Length && text[pos] == ']')
-            {
-                pos++;
-                return result;
-            }
-            while (true)
-            {
-                result.ArrayValue.Add(ParseValue(text, ref pos));
-                SkipWhiteSpace(text, ref pos);
-                if (pos < text.Length && text[pos] == ']')
+                if (c == '[')
                 {
-                    pos++;
+                    var result = new JObject(JObjectKind.Array) { ArrayValue = new List<JObject>() };
+                    ParseList(']', () => result.ArrayValue.Add(ParseValue()));
                     return result;
                 }
-                Expect(text, ref pos, ',');
+                if (c == '"') return new JObject(JObjectKind.String) { StringValue = ParseString() };
+                if (c == '-' || char.IsDigit(c)) return ParseNumber();
+                if (Word("true")) return new JObject(JObjectKind.Boolean) { BooleanValue = true };
+                if (Word("false")) return new JObject(JObjectKind.Boolean);
+                if (Word("null")) return new JObject(JObjectKind.Null);
+                throw new ParseError("Unknown word", Pos);
             }
-        }
 
-        private static string ParseString(string text, ref int pos)
-        {
-            var result = new StringBuilder();
-            int start = pos++;
-            while (pos < text.Length)
+            /// <summary>Reads the comma-separated items of an object or array up to its closing character.</summary>
+            private void ParseList(char close, Action parseItem)
             {
-                char c = text[pos++];
-                if (c == '"')
+                Pos++;
+                if (Next(close))
                 {
-                    return result.ToString();
+                    Pos++;
+                    return;
                 }
-                if (c != '\\')
+                while (true)
                 {
-                    result.Append(c);
-                    continue;
-                }
-                if (pos >= text.Length)
-                {
-                    break;
-                }
-                char e = text[pos++];
-                int index = "\"\\/bfnrt".IndexOf(e);
-                if (index >= 0)
-                {
-                    result.Append("\"\\/\b\f\n\r\t"[index]);
-                }
-                else if (e == 'u' && pos + 4 <= text.Length
-                    && int.TryParse(text.Substring(pos, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out index))
-                {
-                    result.Append((char)index);
-                    pos += 4;
-                }
-                else
-                {
-                    throw new ParseError("Bad escape", pos - 1);
+                    parseItem();
+                    if (Next(close))
+                    {
+                        Pos++;
+                        return;
+                    }
+                    Expect(',');
                 }
             }
-            throw new ParseError("Unterminated string", start);
-        }
 
-        private static JObject ParseNumber(string text, ref int pos)
-        {
-            int start = pos;
-            if (text[pos] == '-') pos++;
-            while (pos < text.Length && "0123456789+-.eE".IndexOf(text[pos]) >= 0)
+            private string ParseString()
             {
-                pos++;
+                var result = new StringBuilder();
+                int start = Pos++;
+                while (Pos < Text.Length)
+                {
+                    char c = Text[Pos++];
+                    if (c == '"')
+                    {
+                        return result.ToString();
+                    }
+                    if (c != '\\')
+                    {
+                        result.Append(c);
+                        continue;
+                    }
+                    if (Pos >= Text.Length)
+                    {
+                        break;
+                    }
+                    char e = Text[Pos++];
+                    int index = "\"\\/bfnrt".IndexOf(e);
+                    if (index >= 0)
+                    {
+                        result.Append("\"\\/\b\f\n\r\t"[index]);
+                    }
+                    else if (e == 'u' && Pos + 4 <= Text.Length
+                        && int.TryParse(Text.Substring(Pos, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out index))
+                    {
+                        result.Append((char)index);
+                        Pos += 4;
+                    }
+                    else
+                    {
+                        throw new ParseError("Bad escape", Pos - 1);
+                    }
+                }
+                throw new ParseError("Unterminated string", start);
             }
-            double value;
-            if (!double.TryParse(text.Substring(start, pos - start), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+
+            private JObject ParseNumber()
             {
-                throw new ParseError("Bad number", start);
+                int start = Pos++;
+                while (Pos < Text.Length && "0123456789+-.eE".IndexOf(Text[Pos]) >= 0)
+                {
+                    Pos++;
+                }
+                double value;
+                if (!double.TryParse(Text.Substring(start, Pos - start), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                {
+                    throw new ParseError("Bad number", start);
+                }
+                return new JObject(JObjectKind.Number) { FloatValue = value };
             }
-            return new JObject(JObjectKind.Number) { FloatValue = value };
         }
     }
 }
