@@ -238,7 +238,7 @@ namespace PrintService.Print
 
                     if (!data.IsShort && data.PrintCopy && data.Receipt != null)
                     {
-                            // A copy is printed only for full receipts that are not previews and not
+                        // A copy is printed only for full receipts that are not previews and not
                         // pay-now.
                         if (data.Receipt.IsPreview != true && (data.Receipt.IsPayNow==false))
                         {
@@ -338,7 +338,7 @@ namespace PrintService.Print
         /// </summary>
         public static void OpenDrawer(string printerName)
         {
-            string escPosCmdDrawer = new string(new char[] { (char)27, (char)112, (char)0, (char)25, (char)250 });
+            string escPosCmdDrawer = System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(new byte[] { 27, 112, 0, 25, 250 });
             RawPrinterHelper.SendStringToPrinter(printerName, escPosCmdDrawer);
         }
 
