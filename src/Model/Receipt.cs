@@ -15,6 +15,7 @@ namespace PrintService.Model
     {
         public string CardChargeText { get; set; }
         public string UniqueId { get; set; }
+        [JsonIgnore]
         public Image Logo { get; set; }
         public DateTime Date { get; set; }
         public string DateString { get; set; }
@@ -82,12 +83,15 @@ namespace PrintService.Model
 
         /// <summary>
         /// Deep copy through a JSON round trip, so filtering items on the copy never touches the
-        /// original. Properties that JSON cannot carry, such as Logo, may not survive the copy.
+        /// original. Logo, which JSON cannot carry, is left out of the round trip and shared with
+        /// the copy.
         /// </summary>
         public object Clone()
         {
             var jsonData = JsonConvert.SerializeObject(this);
-            return JsonConvert.DeserializeObject<Receipt>(jsonData);
+            var copy = JsonConvert.DeserializeObject<Receipt>(jsonData);
+            copy.Logo = this.Logo;
+            return copy;
         }
     }
     public class DiscountRequest

@@ -406,15 +406,19 @@ namespace PrintService.Print
         {
             const int HEIGHT = 8;
             int linePosition = ((int)y + HEIGHT / 2);
-            g.DrawLine(new Pen(Brushes.Black, 2), new System.Drawing.Point(0, linePosition), new Point(_width, linePosition));
+            using (Pen pen = new Pen(Brushes.Black, 2))
+                g.DrawLine(pen, new System.Drawing.Point(0, linePosition), new Point(_width, linePosition));
             return HEIGHT;
         }
 
 
         private float PrintDoubleLine(Graphics g, float y)
         {
-            g.DrawLine(new Pen(Brushes.Black, 1), new System.Drawing.Point(0, (int)y + 4), new Point(_width, (int)y + 4));
-            g.DrawLine(new Pen(Brushes.Black, 1), new System.Drawing.Point(0, (int)y + 6), new Point(_width, (int)y + 6));
+            using (Pen pen = new Pen(Brushes.Black, 1))
+            {
+                g.DrawLine(pen, new System.Drawing.Point(0, (int)y + 4), new Point(_width, (int)y + 4));
+                g.DrawLine(pen, new System.Drawing.Point(0, (int)y + 6), new Point(_width, (int)y + 6));
+            }
             return 10;
         }
 
@@ -423,6 +427,7 @@ namespace PrintService.Print
             Pen pen = new Pen(Brushes.Black, 2);
             pen.DashStyle = DashStyle.Dot;
             g.DrawLine(pen, new System.Drawing.Point(0, (int)y), new Point(_width, (int)y));
+            pen.Dispose();
             return 8;
         }
 
@@ -452,6 +457,8 @@ namespace PrintService.Print
             };
             g.DrawString(text, font, brush, rectangle, sf);
             g.ResetTransform();
+            brush.Dispose();
+            font.Dispose();
         }
 
         #endregion
@@ -605,6 +612,7 @@ namespace PrintService.Print
                                     new int[] { 1, 6, 3 }, 
                                     new Font[] { strikedFont, strikedFont, strikedFont},
                                     false);
+                                strikedFont.Dispose();
                             } else {
                                 // Print short (shop) copy with increased font size.
                                 Font descriptionFont = new Font(this.GeneralFont.FontFamily, sizeAdd, FontStyle.Regular);
@@ -613,6 +621,7 @@ namespace PrintService.Print
                                     new int[] { 1, 9 },
                                     new Font[] { descriptionFont, descriptionFont}
                                     );
+                                descriptionFont.Dispose();
                             }
                         } else {
                             // Normal full copy
@@ -648,6 +657,7 @@ namespace PrintService.Print
                         }
                         // total is accumulated but never read.
                         total = total + receipt.OrderItems[i].ExtendedPrice;
+                        val.Dispose();
                     }
                     if (isShort)
                         y += 5;
@@ -712,7 +722,7 @@ namespace PrintService.Print
                     // the content on short copies and 10 px below on full ones. It is set before
                     // the watermark because PrintWatermark uses this.Height to find the centre of
                     // the page.
-                    this.Height = (int)(y + 10 + PrintDottedLine(g, y + (isShort ? 40 : 10)));
+                    this.Height = (int)(y + (isShort ? 40 : 10) + PrintDottedLine(g, y + (isShort ? 40 : 10)));
 
                     // Watermark
                     if (receipt.IsCopy) {

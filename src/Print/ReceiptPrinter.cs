@@ -106,9 +106,8 @@ namespace PrintService.Print
             if (ticket.IsDone) return;
 
             //SPOOLING
-            if ((e.JobStatus & JOBSTATUS.JOB_STATUS_SPOOLING) == JOBSTATUS.JOB_STATUS_SPOOLING)
+            if ((e.JobStatus & JOBSTATUS.JOB_STATUS_SPOOLING) == JOBSTATUS.JOB_STATUS_SPOOLING && !ticket.IsLogSpooling)
             {
-                if (ticket.IsLogSpooling) return;
                 ticket.Status = TicketStatus.Spooling;
                 ticket.IsLogSpooling = true;
                 string l = ticket.Id + " " + ticket.Status.ToString() + " " + _logPrinterName;
@@ -314,12 +313,12 @@ namespace PrintService.Print
         private bool buzzerCoolDown = false;
         private bool allowToMakeSound = false;
         /// <summary>
-        /// Each call adds another Elapsed handler to the same timer, so the handler runs once per
-        /// earlier call.
+        /// The Elapsed handler is removed before it is added, so the timer holds it once.
         /// </summary>
         private void StartTimerBuzzer()
         {
             timer.AutoReset = false;
+            timer.Elapsed -= new ElapsedEventHandler(t_Elapsed);
             timer.Elapsed += new ElapsedEventHandler(t_Elapsed);
             // The buzzerCoolDown flag stays set for 3 minutes (180000 ms) after the buzzer sounds.
             timer.Interval = 180000; //3 mins
@@ -360,14 +359,15 @@ namespace PrintService.Print
         }
 
         /// <summary>
-        /// Adds the size-change handler on every call, so repeated updates stack up handlers. Fonts
-        /// passed as null keep their current values.
+        /// The size-change handler is removed before it is added, so it is held once. Fonts passed
+        /// as null keep their current values.
         /// </summary>
         void UpdateReceiptGraphics(int index, EventHandler sizeChangeEventHandler, Font generalFont, Font shopNameFont
             , Font titleFont
             , Font footerFont
             )
         {
+            Graphics.SizeChangeEvent -= sizeChangeEventHandler;
             Graphics.SizeChangeEvent += sizeChangeEventHandler;
             if (shopNameFont != null)
             {

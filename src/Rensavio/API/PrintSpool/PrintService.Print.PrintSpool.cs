@@ -74,7 +74,7 @@ namespace Rensavio.API.PrintSpool
         public ushort Field;
         public uint Reserved;
         public uint Id;
-        public PRINTER_NOTIFY_INFO_DATA_UNION NotifyData;
+        public PRINTER_NOTIFY_INFO_DATA_DATA NotifyData;
     }
     /// <summary>
     /// cbBuf is the byte length of the buffer at pBuf.
