@@ -722,7 +722,8 @@ namespace PrintService.Print
                     // the content on short copies and 10 px below on full ones. It is set before
                     // the watermark because PrintWatermark uses this.Height to find the centre of
                     // the page.
-                    this.Height = (int)(y + (isShort ? 40 : 10) + PrintDottedLine(g, y + (isShort ? 40 : 10)));
+                    float endLineY = y + (isShort ? 40 : 10);
+                    this.Height = (int)(endLineY + PrintDottedLine(g, endLineY));
 
                     // Watermark
                     if (receipt.IsCopy) {
