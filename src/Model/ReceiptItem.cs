@@ -37,7 +37,7 @@ namespace PrintService.Model
         {   
             return new ReceiptItem
             {
-                Name = (string)obj.ObjectValue["Name"].StringValue,
+                Name = obj.ObjectValue["Name"].StringValue,
                 Quantity = obj.ObjectValue["Quantity"].IntValue,
                 ExtendedPrice = (decimal)(obj.ObjectValue["Price"].FloatValue),
             };

@@ -298,7 +298,7 @@ namespace PrintService.Print
                 size.Height = (float)recordsInRow * size.Height;
             }
 
-            return (float)size.Height;
+            return size.Height;
         }
 
 
@@ -514,8 +514,7 @@ namespace PrintService.Print
                         y += 0;
                     } else {
                         // Shop logo and name
-                        float h1 = PrintHeader(g);
-                        y += h1;
+                        y += PrintHeader(g);
                         if (!string.IsNullOrEmpty(receipt.Address))
                             y += PrintWrappableText(g, y, receipt.Address, new Font(this.GeneralFont.FontFamily, 8));
                         if (!string.IsNullOrEmpty(receipt.Telephone))
@@ -523,7 +522,7 @@ namespace PrintService.Print
                                 new Font(this.GeneralFont.FontFamily, 8)
                                 );
                         if (!string.IsNullOrEmpty(receipt.TaxId))
-                            y += PrintWrappableText(g, y, StringResources.TaxId + ": " + receipt.TaxId.ToString(),
+                            y += PrintWrappableText(g, y, StringResources.TaxId + ": " + receipt.TaxId,
                                 new Font(this.GeneralFont.FontFamily, 8)
                                 );
 
@@ -671,8 +670,7 @@ namespace PrintService.Print
                             y += PrintSummaryRow(g, y, StringResources.ItemDiscount, -discountTotal);
 
                         if (receipt.ServiceCharge > 0) {
-                            string temp = StringResources.ServiceCharge +" "+ receipt.ServiceChargeText;
-                            y += PrintSummaryRow(g, y, temp, receipt.ServiceCharge);
+                            y += PrintSummaryRow(g, y, StringResources.ServiceCharge +" "+ receipt.ServiceChargeText, receipt.ServiceCharge);
                         }
                         if (receipt.Discount > 0) {
                             string temp2 = receipt.Discount > 0 ? StringResources.AdditionalDiscount : StringResources.Discount;
@@ -680,10 +678,9 @@ namespace PrintService.Print
                             y += PrintSummaryRow(g, y, temp2, -receipt.Discount);
                         }
                         if (receipt.Vat != 0) {
-                            string temp3 = StringResources.VAT +" "+ receipt.VatText;
                             // VAT is always shown as a positive amount, whatever its sign,
                             // followed by 3 px of extra space.
-                            y += PrintSummaryRow(g, y, temp3, Math.Abs(receipt.Vat)) + 3;
+                            y += PrintSummaryRow(g, y, StringResources.VAT +" "+ receipt.VatText, Math.Abs(receipt.Vat)) + 3;
                         }
                         if (receipt.CardCharge > 0) {
                             y += PrintSummaryRow(g, y, StringResources.CreditCardCharge +" "+ receipt.CardChargeText, receipt.CardCharge);

@@ -110,8 +110,7 @@ namespace PrintService.Print
             {
                 ticket.Status = TicketStatus.Spooling;
                 ticket.IsLogSpooling = true;
-                string l = ticket.Id + " " + ticket.Status.ToString() + " " + _logPrinterName;
-                log.Info(l);
+                log.Info(ticket.Id + " " + ticket.Status.ToString() + " " + _logPrinterName);
             }
 
             //DELETED
@@ -121,8 +120,7 @@ namespace PrintService.Print
                 ticket.Status = TicketStatus.Deleted;
                 ticket.IsDone = true;
                 ticket.IsLogDeleted = true;
-                string l = ticket.Id + " " + ticket.Status.ToString() + " " + _logPrinterName;
-                log.Info(l);
+                log.Info(ticket.Id + " " + ticket.Status.ToString() + " " + _logPrinterName);
             }
 
             // Errors are logged on every event that carries the flag, unlike spooling and
@@ -130,8 +128,7 @@ namespace PrintService.Print
             if ((e.JobStatus & JOBSTATUS.JOB_STATUS_ERROR) == JOBSTATUS.JOB_STATUS_ERROR)
             {
                 ticket.Status = TicketStatus.Deleted;
-                string l = ticket.Id + " " + "ERROR" + " " + _logPrinterName;
-                log.Info(l);
+                log.Info(ticket.Id + " " + "ERROR" + " " + _logPrinterName);
             }
         }
         private object printLock = new object();

@@ -49,8 +49,7 @@ namespace PrintService.Rice
                 _printerToUse.Clear();
                 foreach (var ss in text.Split(','))
                 {
-                    var p = Convert.ToInt16(ss);
-                    _printerToUse .Add(p);
+                    _printerToUse.Add(Convert.ToInt16(ss));
                 }
             }
             catch (Exception )
