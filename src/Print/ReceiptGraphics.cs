@@ -15,8 +15,8 @@ namespace PrintService.Print
     {
         #region Fields
 
-        private static object locker = new object();
-        private static object locker2 = new object();
+        private static object headerLocker = new object();
+        private static object printLocker = new object();
 
         private const string PRINT_TITLE = "PrintTitle";
         private const string PRINT_COMMENT = "PrintComment";
@@ -165,7 +165,7 @@ namespace PrintService.Print
             {
                 int h = 0;
                 // Print logo
-                lock (locker)
+                lock (headerLocker)
                 {
                     if (this.Logo != null)
                     {
@@ -346,8 +346,8 @@ namespace PrintService.Print
                     rect.Width = (_width * widths[i] / sumWidth);
 
                     // Adjust row height
-                    float nullity = GetRowHeight(g, items[i], fonts[i], rect.Width);
-                    height = (nullity > height ? nullity : height);
+                    float cellHeight = GetRowHeight(g, items[i], fonts[i], rect.Width);
+                    height = (cellHeight > height ? cellHeight : height);
 
                     // Only the last cell is right-aligned, and only when alignRight is set. The
                     // non-short-circuit & has the same result here, because both sides are plain
@@ -382,19 +382,19 @@ namespace PrintService.Print
         private float PrintSummaryRow(Graphics g, float y, string item, decimal value, Font font = null)
         {
             try {
-                Font _font = (font == null) ? this.GeneralFont : font;
+                Font rowFont = (font == null) ? this.GeneralFont : font;
                 StringFormat sf = new StringFormat();
-                float height = _font.GetHeight(g);
+                float height = rowFont.GetHeight(g);
 
                 int[] colWidths = { 
                                 _width*7/10, 
                                 _width*3/10 };
                 Rectangle textOn = new Rectangle(0, (int)y, colWidths[0], (int)height);
-                g.DrawString(item, _font, Brushes.Black, textOn, sf);
+                g.DrawString(item, rowFont, Brushes.Black, textOn, sf);
                 sf.Alignment = StringAlignment.Far;
                 textOn.X = textOn.X + textOn.Width;
                 textOn.Width = colWidths[1];
-                g.DrawString(value.ToString("#,##0.00"), _font, Brushes.Black, textOn, sf);
+                g.DrawString(value.ToString("#,##0.00"), rowFont, Brushes.Black, textOn, sf);
                 return height;
             }
             catch(Exception e) {
@@ -468,7 +468,7 @@ namespace PrintService.Print
         public void Print()
         {
             // Print calls are serialised with each other. Display takes no lock.
-            lock (locker2)
+            lock (printLocker)
             {
                 Draw(_pg);
             }
@@ -628,17 +628,17 @@ namespace PrintService.Print
                         }
 
                         // Optional toppings
-                        Font val = new Font(this.GeneralFont.FontFamily, this.GeneralFont.Size, FontStyle.Italic);
+                        Font detailFont = new Font(this.GeneralFont.FontFamily, this.GeneralFont.Size, FontStyle.Italic);
                         if (receipt.OrderItems[i].ToppingList!=null) {
                             y += PrintRow(g, y, new string[] { "", receipt.OrderItems[i].ToppingList }, new int[] { 2, 9 },
-                                new Font[] { this.GeneralFont, val }
+                                new Font[] { this.GeneralFont, detailFont }
                                 );
                         }
 
                         // Optional comments
                         if (!receipt.OrderItems[i].IsCancelled && receipt.OrderItems[i].Comments!=null) {
                             y += PrintRow(g, y, new string[] { "", receipt.OrderItems[i].Comments}, new int[] { 2, 9 },
-                                new Font[] { this.GeneralFont, val }
+                                new Font[] { this.GeneralFont, detailFont }
                                 );
                         }
 
@@ -647,7 +647,7 @@ namespace PrintService.Print
                             y += PrintRow(g, y, new string[] { "", StringResources.Discount +" "+ receipt.OrderItems[i].DiscountText,
                                 "" },
                                 new int[] { 2, 9 },
-                                new Font[] { val, val }
+                                new Font[] { detailFont, detailFont }
                                 );
                             // Item discounts are summed here so the summary can show a single
                             // item-discount line. The running total is summed too, but the summary
@@ -656,7 +656,7 @@ namespace PrintService.Print
                         }
                         // total is accumulated but never read.
                         total = total + receipt.OrderItems[i].ExtendedPrice;
-                        val.Dispose();
+                        detailFont.Dispose();
                     }
                     if (isShort)
                         y += 5;
@@ -673,9 +673,9 @@ namespace PrintService.Print
                             y += PrintSummaryRow(g, y, StringResources.ServiceCharge +" "+ receipt.ServiceChargeText, receipt.ServiceCharge);
                         }
                         if (receipt.Discount > 0) {
-                            string temp2 = receipt.Discount > 0 ? StringResources.AdditionalDiscount : StringResources.Discount;
-                            temp2 = temp2 +" "+ receipt.DiscountText;
-                            y += PrintSummaryRow(g, y, temp2, -receipt.Discount);
+                            string discountLabel = receipt.Discount > 0 ? StringResources.AdditionalDiscount : StringResources.Discount;
+                            discountLabel = discountLabel +" "+ receipt.DiscountText;
+                            y += PrintSummaryRow(g, y, discountLabel, -receipt.Discount);
                         }
                         if (receipt.Vat != 0) {
                             // VAT is always shown as a positive amount, whatever its sign,
