@@ -20,8 +20,8 @@ namespace PrintService.Print
     public class ReceiptPrinter
     {
         private static readonly ILog log = LogManager.GetLogger("ReceiptPrinter.Class");
-        private static object locker2 = new object();
-        private static object locker3 = new object();
+        private static object printLocker = new object();
+        private static object paintLocker = new object();
         private static object locker4 = new object();
 
         public bool CanMakeSound = true;
@@ -184,14 +184,14 @@ namespace PrintService.Print
  
 
         /// <summary>
-        /// Graphics.Data is shared state read by pd_PrintPage, so it is set under locker2 before
+        /// Graphics.Data is shared state read by pd_PrintPage, so it is set under printLocker before
         /// the document prints.
         /// </summary>
         private void Print(PrintData data)
         {
             if (Graphics != null)
             {
-                lock (locker2)
+                lock (printLocker)
                 {
                     Graphics.Data = data;
                     Graphics.StringResources.Load();
@@ -250,7 +250,7 @@ namespace PrintService.Print
 
         void pd_PrintPage(object sender, PrintPageEventArgs e)
         {
-            lock (locker2)
+            lock (printLocker)
             {
                 if (Graphics != null)
                 {
@@ -273,7 +273,7 @@ namespace PrintService.Print
 
         void picture_Paint(object sender, PaintEventArgs e)
         {
-            lock (locker3)
+            lock (paintLocker)
             {
                 Graphics.DisplayGraphics = e.Graphics;
                 // Falls back to a width of 189 when nothing has been printed yet to set the page
@@ -290,20 +290,20 @@ namespace PrintService.Print
         /// </summary>
         public static void CutPaper(string printerName)
         {
-            string cS = Convert.ToString((char)29);
+            string gs = Convert.ToString((char)29);
 
-            string escPosCmdCut = Convert.ToChar(0x1B) + "@" + cS + "V" + "\0";
+            string escPosCmdCut = Convert.ToChar(0x1B) + "@" + gs + "V" + "\0";
             RawPrinterHelper.SendStringToPrinter(printerName, escPosCmdCut);
         }
         /// <summary>
         /// Sends ESC B 3 2 to sound the printer buzzer, then starts the cooldown timer.
         /// </summary>
-        public void makeSound(string _printerName)
+        public void makeSound(string printerName)
         {
-            string e = Convert.ToString((char)0x1B);
+            string esc = Convert.ToString((char)0x1B);
             string B = Convert.ToString((char)66);
-            string espmtr = e + B + '\x0003' + '\x0002';
-            RawPrinterHelper.SendStringToPrinter(_printerName, espmtr);
+            string escPosCmdBuzzer = esc + B + '\x0003' + '\x0002';
+            RawPrinterHelper.SendStringToPrinter(printerName, escPosCmdBuzzer);
             StartTimerBuzzer();
         }
         System.Timers.Timer timer = new System.Timers.Timer();
