@@ -47,9 +47,9 @@ namespace PrintService.Rice
             try
             {
                 _printerToUse.Clear();
-                foreach (var ss in text.Split(','))
+                foreach (var entry in text.Split(','))
                 {
-                    _printerToUse.Add(Convert.ToInt16(ss));
+                    _printerToUse.Add(Convert.ToInt16(entry));
                 }
             }
             catch (Exception )
@@ -73,7 +73,7 @@ namespace PrintService.Rice
             foreach (var row in receipt.OrderItems)
             {
                 // An item without a printer list belongs to the main receipt only.
-                foreach (var item in row.Printers ?? new List<int>())
+                foreach (var printerIndex in row.Printers ?? new List<int>())
                 {
                     var printable = new List<NameValue>();
                     if (totalLoop == totalOrder)
@@ -126,10 +126,10 @@ namespace PrintService.Rice
                     }
 
                     // The printer number also indexes _printers, so it must be within that list.
-                    if (item == currentPrinterLoop)
+                    if (printerIndex == currentPrinterLoop)
                     {
-                        _printers[item].CanMakeSound = false;
-                        _printers[item].AddPrintQueue(00, printable);
+                        _printers[printerIndex].CanMakeSound = false;
+                        _printers[printerIndex].AddPrintQueue(0, printable);
                     }
                 }
 
