@@ -19,10 +19,7 @@ namespace PrintService.Print
         /// </summary>
         NameValues
     }
-}
 
-namespace PrintService.Print
-{
     /// <summary>
     /// One change of a spooler job, as PrintQueueMonitor reports it.
     /// </summary>
